@@ -1451,8 +1451,8 @@ namespace Rpy2Csv
         }
 
         /// <summary>
-        /// The empty fallback ";;" uses a literal semicolon whatever separator is set, so with
-        /// another separator the column count per row changes.
+        /// The empty fallback is two separators, so a row keeps one field per header when the
+        /// archive has no record at cdt.
         /// </summary>
         private string getActivePower(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
         {
@@ -1461,7 +1461,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[5].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1485,7 +1485,7 @@ namespace Rpy2Csv
                     reader.BaseStream.Seek(dir[5].offset + 72, SeekOrigin.Begin);
                     value = reader.ReadSingle();
                     record = string.Format("{0, 10:f3}", value);
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1494,7 +1494,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getReactivePower(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1549,7 +1549,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[0].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1568,7 +1568,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1577,7 +1577,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getCurrent(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1587,7 +1587,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[5].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1606,7 +1606,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1615,7 +1615,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getThdV(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1625,7 +1625,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[3].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1644,7 +1644,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1653,7 +1653,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getThdI(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1663,7 +1663,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[6].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1682,7 +1682,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1691,7 +1691,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getUnb(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1746,7 +1746,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[4].cdt != cdt)
             {
-                return ";;;;;";
+                return textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1773,8 +1773,8 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 8:f3}", plt3);
                 } else
                 {
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", plt1);
-                    record += ";;;;;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + string.Format("{0, 8:f3}", plt1);
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1783,7 +1783,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;;;;";
+            return textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text;
 
         }
 
@@ -1794,7 +1794,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[7].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1813,7 +1813,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1822,7 +1822,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
 
@@ -1833,7 +1833,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[7].cdt != cdt)
             {
-                return ";;";
+                return textBoxSeparator.Text + textBoxSeparator.Text;
             }
             try
             {
@@ -1850,7 +1850,7 @@ namespace Rpy2Csv
                     record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
                 } else
                 {
-                    record += ";;";
+                    record += textBoxSeparator.Text + textBoxSeparator.Text;
                 }
                 return record;
             }
@@ -1859,7 +1859,7 @@ namespace Rpy2Csv
                 MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
                 toolStripStatusLabelInfo.Text = "Errore.";
             }
-            return ";;";
+            return textBoxSeparator.Text + textBoxSeparator.Text;
         }
 
         private string getReactiveEnergyQ1(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
