@@ -24,8 +24,8 @@ namespace Rpy2Csv.Tests
                 await f.Convert();
             });
             Assert.Equal(new[] { "Informazione" }, Ui.Boxes);
-            Csv.Check(Path.ChangeExtension(rpy, null) + "_misure.csv", Esteso, false, Every(T0.AddMinutes(10), 3));
-            Csv.Check(Path.ChangeExtension(rpy, null) + "_energie.csv", Esteso, true, Every(T0.AddMinutes(10), 3));
+            Csv.Check(Csv.Measures(rpy), Esteso, false, Every(T0.AddMinutes(10), 3));
+            Csv.Check(Csv.Energies(rpy), Esteso, true, Every(T0.AddMinutes(10), 3));
         }
 
         [Fact]
@@ -47,8 +47,8 @@ namespace Rpy2Csv.Tests
             });
             foreach (bool energy in new[] { false, true })
             {
-                Csv.Check(Path.Combine(dir, energy ? "single_energie.csv" : "single_misure.csv"), Esteso, energy, Every(T0.AddMinutes(10), 2), sep: ",", single: true);
-                Csv.Check(Path.Combine(dir, energy ? "missing_energie.csv" : "missing_misure.csv"), Esteso, energy, Every(T0.AddMinutes(10), 3), sep: ",", missing: 0);
+                Csv.Check(energy ? Csv.Energies(single) : Csv.Measures(single), Esteso, energy, Every(T0.AddMinutes(10), 2), sep: ",", single: true);
+                Csv.Check(energy ? Csv.Energies(missing) : Csv.Measures(missing), Esteso, energy, Every(T0.AddMinutes(10), 3), sep: ",", missing: 0);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Rpy2Csv.Tests
         public void OnlyRecordsInsideTheChosenRangeAreWritten()
         {
             string rpy = Rpy.Write(Path.Combine(Ui.NewFolder(), "rec.rpy"), 10, Rpy.Times(T0, 10, 6));
-            string measures = Path.ChangeExtension(rpy, null) + "_misure.csv", energies = Path.ChangeExtension(rpy, null) + "_energie.csv";
+            string measures = Csv.Measures(rpy), energies = Csv.Energies(rpy);
             Ui.Window(async f =>
             {
                 f.Open(rpy);
@@ -82,7 +82,7 @@ namespace Rpy2Csv.Tests
         {
             DateTime first = T0.AddMinutes(7);
             string rpy = Rpy.Write(Path.Combine(Ui.NewFolder(), "rec.rpy"), 10, Rpy.Times(first, 10, 4), durations: new uint[] { 700, 595, 500, 600 });
-            string measures = Path.ChangeExtension(rpy, null) + "_misure.csv", energies = Path.ChangeExtension(rpy, null) + "_energie.csv";
+            string measures = Csv.Measures(rpy), energies = Csv.Energies(rpy);
             Ui.Window(async f =>
             {
                 f.Open(rpy);
@@ -101,7 +101,7 @@ namespace Rpy2Csv.Tests
         public void ProfilesChooseTheColumnsAndTheFiles()
         {
             string rpy = Rpy.Write(Path.Combine(Ui.NewFolder(), "rec.rpy"), 10, Rpy.Times(T0, 10, 2));
-            string measures = Path.ChangeExtension(rpy, null) + "_misure.csv", energies = Path.ChangeExtension(rpy, null) + "_energie.csv";
+            string measures = Csv.Measures(rpy), energies = Csv.Energies(rpy);
             Ui.Window(async f =>
             {
                 f.Open(rpy);

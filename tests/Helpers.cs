@@ -89,6 +89,10 @@ namespace Rpy2Csv.Tests
             ["WH+"] = Phases("prelevata", 7, 4), ["WH-"] = Phases("immessa", 7, 7), ["QH1"] = new[] { ("Q1", 7, 0, 0) },
             ["QH2"] = new[] { ("Q2", 7, 1, 0) }, ["QH3"] = new[] { ("Q3", 7, 2, 0) }, ["QH4"] = new[] { ("Q4", 7, 3, 0) },
         };
+        /// <summary>The files that Form1 writes beside the RPY file.</summary>
+        public static string Measures(string rpy) => Path.ChangeExtension(rpy, null) + "_misure.csv";
+        public static string Energies(string rpy) => Path.ChangeExtension(rpy, null) + "_energie.csv";
+
         static readonly string[] Order = { "P", "V", "THDV", "THDI", "UNB", "FREQ", "FLK", "I", "Q", "S", "WH+", "WH-", "QH1", "QH2", "QH3", "QH4" };
 
         /// <summary>

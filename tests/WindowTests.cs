@@ -136,8 +136,8 @@ namespace Rpy2Csv.Tests
             });
             string names = "checkBoxP checkBoxV checkBoxTHDV checkBoxTHDI checkBoxWH+ checkBoxWH-";
             Assert.Equal((names + " " + names).Split(' '), shown);
-            Assert.False(File.Exists(Path.ChangeExtension(rpy, null) + "_energie.csv"));
-            Csv.Check(Path.ChangeExtension(rpy, null) + "_misure.csv", "V;FREQ", false, Rpy.Times(T0.AddMinutes(10), 10, 2)[0]);
+            Assert.False(File.Exists(Csv.Energies(rpy)));
+            Csv.Check(Csv.Measures(rpy), "V;FREQ", false, Rpy.Times(T0.AddMinutes(10), 10, 2)[0]);
             Assert.Equal("V;FREQ", XDocument.Load(Ui.Settings).Descendants("PROFILE").Single(p => (string)p.Attribute("NAME") == "Personalizzato").Value);
         }
 
