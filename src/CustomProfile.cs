@@ -99,7 +99,7 @@ namespace Rpy2Csv
             this.MinimizeBox = false;
             this.Name = "CustomProfile";
             this.StartPosition = FormStartPosition.CenterScreen;
-            this.Text = "Misure del profilo personalizzato";
+            this.Text = "Configura le misure del profilo personalizzato";
             this.ResumeLayout(false);
             this.PerformLayout();
             }

@@ -135,6 +135,7 @@ namespace Rpy2Csv.Tests
                 Assert.Equal("Annulla", f.Get<Button>("buttonClose").Text);
                 Assert.True(f.Get<Button>("buttonConvert").Enabled);
             });
+            System.IO.Directory.Delete(Path.GetDirectoryName(rpy), true);
         }
     }
 }
