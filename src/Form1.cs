@@ -2395,12 +2395,27 @@ namespace Rpy2Csv
                 isValidRPY = checkValidRpy(openFileDialogRpy.FileName);
                 if (isValidRPY)
                 {
-                    DateTime dateTime = getMinDate();
-                    dateTimePickerStart.Value = dateTime;
-                    dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                    dateTime = getMaxDate();
-                    dateTimePickerStop.Value = dateTime;
-                    dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
+                    DateTime dateTime;
+                    try
+                    {
+                        dateTime = getMinDate();
+                        dateTimePickerStart.Value = dateTime;
+                        dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
+                    }
+                    catch (Exception)
+                    {
+                        dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
+                    }
+                    try
+                    {
+                        dateTime = getMaxDate();
+                        dateTimePickerStop.Value = dateTime;
+                        dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
+                    }
+                    catch (Exception)
+                    {
+                        dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
+                    }
                     completed = false;
                     toolStripProgressBar1.Visible = false;
                     if (textBoxPath.Text == "") textBoxPath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Personal);

@@ -63,6 +63,9 @@ namespace Rpy2Csv.Tests
                 await Ui.Idle();
                 Assert.False(convert.Enabled);
                 Assert.Empty(Ui.Boxes);
+                f.Get<ComboBox>("comboBoxMarking").SelectedIndex = 0;
+                await Ui.Idle();
+                Assert.False(convert.Enabled);
 
                 f.Drop(noRecords);
                 await Ui.Idle();
