@@ -87,30 +87,7 @@ namespace Rpy2Csv
                     isValidRPY = checkValidRpy(openFileDialogRpy.FileName);
                     if (isValidRPY)
                     {
-                        DateTime dateTime;
-                        try
-                        {
-                            dateTime = getMinDate();
-                            dateTimePickerStart.Value = dateTime;
-                            // The picker text is set as well as Value, with the same format.
-                            dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        catch(Exception)
-                        {
-                            dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        try
-                        {
-                            dateTime = getMaxDate();
-                            dateTimePickerStop.Value = dateTime;
-                            dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        catch (Exception)
-                        {
-                            dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        completed = false;
-                        toolStripProgressBar1.Visible = false;
+                        setDateRange();
                         // Output goes next to the source file unless a folder is already saved.
                         if (textBoxPath.Text == "") textBoxPath.Text = openFileDialogRpy.InitialDirectory;
                     }
@@ -302,29 +279,7 @@ namespace Rpy2Csv
                 isValidRPY = checkValidRpy(openFileDialogRpy.FileName);
                 if (isValidRPY)
                 {
-                    DateTime dateTime;
-                    try
-                    {
-                        dateTime = getMinDate();
-                        dateTimePickerStart.Value = dateTime;
-                        dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    catch (Exception)
-                    {
-                        dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    try
-                    {
-                        dateTime = getMaxDate();
-                        dateTimePickerStop.Value = dateTime;
-                        dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    catch (Exception)
-                    {
-                        dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    completed = false;
-                    toolStripProgressBar1.Visible = false;
+                    setDateRange();
                     if (textBoxPath.Text == "") textBoxPath.Text = openFileDialogRpy.InitialDirectory;
                 }
             }
@@ -1055,6 +1010,39 @@ namespace Rpy2Csv
             }
             return maxDate;
         }
+
+        /// <summary>
+        /// Sets the pickers to the file's first and last record. A date out of the pickers' range,
+        /// as for a file with no records, falls back to the current time.
+        /// </summary>
+        private void setDateRange()
+        {
+            DateTime dateTime;
+            try
+            {
+                dateTime = getMinDate();
+                dateTimePickerStart.Value = dateTime;
+                // The picker text is set as well as Value, with the same format.
+                dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
+            }
+            catch (Exception)
+            {
+                dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
+            }
+            try
+            {
+                dateTime = getMaxDate();
+                dateTimePickerStop.Value = dateTime;
+                dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
+            }
+            catch (Exception)
+            {
+                dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
+            }
+            completed = false;
+            toolStripProgressBar1.Visible = false;
+        }
+
         /// <summary>
         /// Current record time of the next record to write: the lowest cdt among archives still
         /// present. When all archives are exhausted it returns DateTime.MinValue, which the
@@ -2338,29 +2326,7 @@ namespace Rpy2Csv
                     isValidRPY = checkValidRpy(openFileDialogRpy.FileName);
                     if (isValidRPY)
                     {
-                        DateTime dateTime;
-                        try
-                        {
-                            dateTime = getMinDate();
-                            dateTimePickerStart.Value = dateTime;
-                            dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        catch (Exception)
-                        {
-                            dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        try
-                        {
-                            dateTime = getMaxDate();
-                            dateTimePickerStop.Value = dateTime;
-                            dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        catch (Exception)
-                        {
-                            dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                        }
-                        completed = false;
-                        toolStripProgressBar1.Visible = false;
+                        setDateRange();
                         // A dropped file defaults to the Documents folder, not the file's own
                         // folder as in the other paths.
                         if (textBoxPath.Text == "") textBoxPath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -2395,29 +2361,7 @@ namespace Rpy2Csv
                 isValidRPY = checkValidRpy(openFileDialogRpy.FileName);
                 if (isValidRPY)
                 {
-                    DateTime dateTime;
-                    try
-                    {
-                        dateTime = getMinDate();
-                        dateTimePickerStart.Value = dateTime;
-                        dateTimePickerStart.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    catch (Exception)
-                    {
-                        dateTimePickerStart.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    try
-                    {
-                        dateTime = getMaxDate();
-                        dateTimePickerStop.Value = dateTime;
-                        dateTimePickerStop.Text = dateTime.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    catch (Exception)
-                    {
-                        dateTimePickerStop.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
-                    }
-                    completed = false;
-                    toolStripProgressBar1.Visible = false;
+                    setDateRange();
                     if (textBoxPath.Text == "") textBoxPath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 }
             }
