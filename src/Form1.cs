@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -40,6 +41,16 @@ namespace Rpy2Csv
         private bool doEnergy = false;
         private bool doMeasures = false;
         private int selectedProfile = 0;
+        private string separator = ";";
+        private string selectedPath = "";
+        private DateTime selectedStart;
+        private DateTime selectedStop;
+
+        /// <summary>
+        /// The UI thread's context, taken when Convert is pressed; the worker shows its messages
+        /// and sets the status through it.
+        /// </summary>
+        private SynchronizationContext uiContext;
 
         private bool isBatch = false;
 
@@ -305,6 +316,11 @@ namespace Rpy2Csv
             doEnergy = energyToCovert();
             selectedProfile = comboBoxProfile.SelectedIndex;
             markingType = comboBoxMarking.SelectedIndex;
+            separator = textBoxSeparator.Text;
+            selectedPath = textBoxPath.Text;
+            selectedStart = dateTimePickerStart.Value;
+            selectedStop = dateTimePickerStop.Value;
+            uiContext = SynchronizationContext.Current;
             // The worker only starts after all settings are copied into fields, because they are
             // read from those fields during the run.
             backgroundWorker1.RunWorkerAsync(dir);
@@ -1159,8 +1175,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
                 return false;
             }
         }
@@ -1219,8 +1234,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
                 return false;
             }
         }
@@ -1234,6 +1248,18 @@ namespace Rpy2Csv
             int[] convert = { 0, 1, 2, 3, 4, 6, 8, 9, 0,0,0,0,0,0 };
             if (archive > numArchives) archive = 0;
             return convert[archive];
+        }
+
+        /// <summary>
+        /// Shows an error from the worker on the UI thread and waits for it to be closed.
+        /// </summary>
+        private void showError(string message)
+        {
+            uiContext.Send(delegate
+            {
+                MessageBox.Show(message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
+                toolStripStatusLabelInfo.Text = "Errore.";
+            }, null);
         }
 
         private void buttonClose_Click(object sender, EventArgs e)
@@ -1309,67 +1335,67 @@ namespace Rpy2Csv
             {
                 if (hasMeasure("P"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Potenza Attiva fase 1 (W){textBoxSeparator.Text}" +
-                              $"Potenza Attiva fase 2 (W){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Potenza Attiva fase 1 (W){separator}" +
+                              $"Potenza Attiva fase 2 (W){separator}" +
                               $"Potenza Attiva fase 3 (W)";
                 }
                 if (hasMeasure("V"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Tensioni di fase 1 (V){textBoxSeparator.Text}" +
-                              $"Tensione di fase 2 (V){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Tensioni di fase 1 (V){separator}" +
+                              $"Tensione di fase 2 (V){separator}" +
                               $"Tensione di fase 3 (V)";
                 }
                 if (hasMeasure("THDV"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"ThdV fase 1 (%){textBoxSeparator.Text}" +
-                              $"ThdV fase 2 (%){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"ThdV fase 1 (%){separator}" +
+                              $"ThdV fase 2 (%){separator}" +
                               $"ThdV fase 3 (%)";
                 }
                 if (hasMeasure("THDI"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"ThdI fase 1 (%){textBoxSeparator.Text}" +
-                              $"ThdI fase 2 (%){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"ThdI fase 1 (%){separator}" +
+                              $"ThdI fase 2 (%){separator}" +
                               $"ThdI fase 3 (%)";
                 }
                 if (hasMeasure("UNB"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Squilibrio (%)";
                 }
                 if (hasMeasure("FREQ"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Frequenza (Hz)";
                 }
                 if (hasMeasure("FLK"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Flicker Pst fase 1{textBoxSeparator.Text}" +
-                              $"Flicker Pst fase 2{textBoxSeparator.Text}" +
-                              $"Flicker Pst fase 3{textBoxSeparator.Text}" +
-                              $"Flicker Plt fase 1{textBoxSeparator.Text}" +
-                              $"Flicker Plt fase 2{textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Flicker Pst fase 1{separator}" +
+                              $"Flicker Pst fase 2{separator}" +
+                              $"Flicker Pst fase 3{separator}" +
+                              $"Flicker Plt fase 1{separator}" +
+                              $"Flicker Plt fase 2{separator}" +
                               $"Flicker Plt fase 3";
                 }
                 if (hasMeasure("I"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Corrente fase 1 (A){textBoxSeparator.Text}" +
-                              $"Corrente fase 2 (A){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Corrente fase 1 (A){separator}" +
+                              $"Corrente fase 2 (A){separator}" +
                               $"Corrente fase 3 (A)";
                 }
                 if (hasMeasure("Q"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Potenza Reattiva trifase (VAr)";
                 }
                 if (hasMeasure("S"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Potenza Apparente trifase (VA)";
                 }
                 writer.WriteLine(record);
@@ -1377,8 +1403,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
 
             }
             return false;
@@ -1389,41 +1414,41 @@ namespace Rpy2Csv
         /// </summary>
         private bool writeHeaderEnergy(System.IO.TextWriter writer)
         {
-            string record = "Data e ora" + textBoxSeparator.Text + "Durata effettiva (sec)";
+            string record = "Data e ora" + separator + "Durata effettiva (sec)";
             try
             {
                 if (hasMeasure("WH+"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Energia Attiva prelevata fase 1 (Wh){textBoxSeparator.Text}" +
-                              $"Energia Attiva prelevata fase 2 (Wh){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Energia Attiva prelevata fase 1 (Wh){separator}" +
+                              $"Energia Attiva prelevata fase 2 (Wh){separator}" +
                               $"Energia Attiva prelevata fase 3 (Wh)";
                 }
                 if (hasMeasure("WH-"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
-                    record += $"Energia Attiva immessa fase 1 (Wh){textBoxSeparator.Text}" +
-                              $"Energia Attiva immessa fase 2 (Wh){textBoxSeparator.Text}" +
+                    if (record != "") record += separator;
+                    record += $"Energia Attiva immessa fase 1 (Wh){separator}" +
+                              $"Energia Attiva immessa fase 2 (Wh){separator}" +
                               $"Energia Attiva immessa fase 3 (Wh)";
                 }
                 if (hasMeasure("QH1"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Energia Reattiva Q1 (VArh)";
                 }
                 if (hasMeasure("QH2"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Energia Reattiva Q2 (VArh)";
                 }
                 if (hasMeasure("QH3"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Energia Reattiva Q3 (VArh)";
                 }
                 if (hasMeasure("QH4"))
                 {
-                    if (record != "") record += textBoxSeparator.Text;
+                    if (record != "") record += separator;
                     record += $"Energia Reattiva Q4 (VArh)";
                 }
                 writer.WriteLine(record);
@@ -1431,8 +1456,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
 
             }
             return false;
@@ -1449,7 +1473,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[5].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1464,25 +1488,24 @@ namespace Rpy2Csv
                     record = string.Format("{0, 10:f3}", value);
                     reader.BaseStream.Seek(dir[5].offset + 112, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                     reader.BaseStream.Seek(dir[5].offset + 124, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                 } else
                 {
                     reader.BaseStream.Seek(dir[5].offset + 72, SeekOrigin.Begin);
                     value = reader.ReadSingle();
                     record = string.Format("{0, 10:f3}", value);
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getReactivePower(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1502,8 +1525,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1524,8 +1546,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1537,7 +1558,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[0].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1550,22 +1571,21 @@ namespace Rpy2Csv
                 {
                     reader.BaseStream.Seek(dir[0].offset + 38, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                     reader.BaseStream.Seek(dir[0].offset + 52, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getCurrent(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1575,7 +1595,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[5].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1588,22 +1608,21 @@ namespace Rpy2Csv
                 {
                     reader.BaseStream.Seek(dir[5].offset + 74, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                     reader.BaseStream.Seek(dir[5].offset + 88, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 10:f3}", value);
+                    record += separator + string.Format("{0, 10:f3}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getThdV(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1613,7 +1632,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[3].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1626,22 +1645,21 @@ namespace Rpy2Csv
                 {
                     reader.BaseStream.Seek(dir[3].offset + 38, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
+                    record += separator + string.Format("{0, 8:f2}", value);
                     reader.BaseStream.Seek(dir[3].offset + 52, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
+                    record += separator + string.Format("{0, 8:f2}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getThdI(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1651,7 +1669,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[6].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1664,22 +1682,21 @@ namespace Rpy2Csv
                 {
                     reader.BaseStream.Seek(dir[6].offset + 50, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
+                    record += separator + string.Format("{0, 8:f2}", value);
                     reader.BaseStream.Seek(dir[6].offset + 76, SeekOrigin.Begin);
                     value = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f2}", value);
+                    record += separator + string.Format("{0, 8:f2}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getUnb(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1699,8 +1716,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1721,8 +1737,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1734,7 +1749,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[4].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator + separator + separator + separator;
             }
             try
             {
@@ -1754,24 +1769,23 @@ namespace Rpy2Csv
                     plt2 = reader.ReadSingle();
                     pst3 = reader.ReadSingle();
                     plt3 = reader.ReadSingle();
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", pst2);
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", pst3);
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", plt1);
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", plt2);
-                    record += textBoxSeparator.Text + string.Format("{0, 8:f3}", plt3);
+                    record += separator + string.Format("{0, 8:f3}", pst2);
+                    record += separator + string.Format("{0, 8:f3}", pst3);
+                    record += separator + string.Format("{0, 8:f3}", plt1);
+                    record += separator + string.Format("{0, 8:f3}", plt2);
+                    record += separator + string.Format("{0, 8:f3}", plt3);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + string.Format("{0, 8:f3}", plt1);
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator + separator + string.Format("{0, 8:f3}", plt1);
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator + separator + separator + separator;
 
         }
 
@@ -1782,7 +1796,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[7].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1796,21 +1810,20 @@ namespace Rpy2Csv
                 if (dataQ == 0)
                 {
                     value = reader.ReadSingle()*1000;
-                    record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
+                    record += separator + string.Format("{0, 13:f3}", value);
                     value = reader.ReadSingle()*1000;
-                    record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
+                    record += separator + string.Format("{0, 13:f3}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
 
@@ -1821,7 +1834,7 @@ namespace Rpy2Csv
             string record = "";
             if (dir[7].cdt != cdt)
             {
-                return textBoxSeparator.Text + textBoxSeparator.Text;
+                return separator + separator;
             }
             try
             {
@@ -1833,21 +1846,20 @@ namespace Rpy2Csv
                 if (dataQ == 0)
                 {
                     value = reader.ReadSingle() * 1000;
-                    record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
+                    record += separator + string.Format("{0, 13:f3}", value);
                     value = reader.ReadSingle() * 1000;
-                    record += textBoxSeparator.Text + string.Format("{0, 13:f3}", value);
+                    record += separator + string.Format("{0, 13:f3}", value);
                 } else
                 {
-                    record += textBoxSeparator.Text + textBoxSeparator.Text;
+                    record += separator + separator;
                 }
                 return record;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
-            return textBoxSeparator.Text + textBoxSeparator.Text;
+            return separator + separator;
         }
 
         private string getReactiveEnergyQ1(DateTime cdt, BinaryReader reader, System.IO.TextWriter writer)
@@ -1867,8 +1879,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1891,8 +1902,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1915,8 +1925,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1939,8 +1948,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
         }
@@ -1968,8 +1976,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
             return "";
 
@@ -1986,51 +1993,50 @@ namespace Rpy2Csv
             {
                 if (hasMeasure("P"))
                 {
-                    record += textBoxSeparator.Text + getActivePower(cdt, binReader, writer);
+                    record += separator + getActivePower(cdt, binReader, writer);
                 }
                 if (hasMeasure("V"))
                 {
-                    record += textBoxSeparator.Text + getVoltage(cdt, binReader, writer);
+                    record += separator + getVoltage(cdt, binReader, writer);
                 }
                 if (hasMeasure("THDV"))
                 {
-                    record += textBoxSeparator.Text + getThdV(cdt, binReader, writer);
+                    record += separator + getThdV(cdt, binReader, writer);
                 }
                 if (hasMeasure("THDI"))
                 {
-                    record += textBoxSeparator.Text + getThdI(cdt, binReader, writer);
+                    record += separator + getThdI(cdt, binReader, writer);
                 }
                 if (hasMeasure("UNB"))
                 {
-                    record += textBoxSeparator.Text + getUnb(cdt, binReader, writer);
+                    record += separator + getUnb(cdt, binReader, writer);
                 }
                 if (hasMeasure("FREQ"))
                 {
-                    record += textBoxSeparator.Text + getFreq(cdt, binReader, writer);
+                    record += separator + getFreq(cdt, binReader, writer);
                 }
                 if (hasMeasure("FLK"))
                 {
-                    record += textBoxSeparator.Text + getFlicker(cdt, binReader, writer);
+                    record += separator + getFlicker(cdt, binReader, writer);
                 }
                 if (hasMeasure("I"))
                 {
-                    record += textBoxSeparator.Text + getCurrent(cdt, binReader, writer);
+                    record += separator + getCurrent(cdt, binReader, writer);
                 }
                 if (hasMeasure("Q"))
                 {
-                    record += textBoxSeparator.Text + getReactivePower(cdt, binReader, writer);
+                    record += separator + getReactivePower(cdt, binReader, writer);
                 }
                 if (hasMeasure("S"))
                 {
-                    record += textBoxSeparator.Text + getApparentPower(cdt, binReader, writer);
+                    record += separator + getApparentPower(cdt, binReader, writer);
                 }
                 writer.WriteLine(record);
                 return true;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
 
             }
             return false;
@@ -2040,48 +2046,48 @@ namespace Rpy2Csv
         {
             string record = "";
             // The duration column is added outside the try block.
-            record = cdt.ToString("dd/MM/yyyy HH:mm") + textBoxSeparator.Text + getEffectiveDuration(cdt, binReader, writer);
+            record = cdt.ToString("dd/MM/yyyy HH:mm") + separator + getEffectiveDuration(cdt, binReader, writer);
             try
             {
                 if (hasMeasure("WH+"))
                 {
-                    record += textBoxSeparator.Text + getActiveEnergyP(cdt, binReader, writer);
+                    record += separator + getActiveEnergyP(cdt, binReader, writer);
                 }
                 if (hasMeasure("WH-"))
                 {
-                    record += textBoxSeparator.Text + getActiveEnergyM(cdt, binReader, writer);
+                    record += separator + getActiveEnergyM(cdt, binReader, writer);
                 }
                 if (hasMeasure("QH1"))
                 {
-                    record += textBoxSeparator.Text + getReactiveEnergyQ1(cdt, binReader, writer);
+                    record += separator + getReactiveEnergyQ1(cdt, binReader, writer);
                 }
                 if (hasMeasure("QH2"))
                 {
-                    record += textBoxSeparator.Text + getReactiveEnergyQ2(cdt, binReader, writer);
+                    record += separator + getReactiveEnergyQ2(cdt, binReader, writer);
                 }
                 if (hasMeasure("QH3"))
                 {
-                    record += textBoxSeparator.Text + getReactiveEnergyQ3(cdt, binReader, writer);
+                    record += separator + getReactiveEnergyQ3(cdt, binReader, writer);
                 }
                 if (hasMeasure("QH4"))
                 {
-                    record += textBoxSeparator.Text + getReactiveEnergyQ4(cdt, binReader, writer);
+                    record += separator + getReactiveEnergyQ4(cdt, binReader, writer);
                 }
                 writer.WriteLine(record);
                 return true;
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
 
             }
             return false;
         }
         /// <summary>
-        /// Runs on the worker thread, yet it reads and sets UI controls and shows message boxes
-        /// directly. It writes the measures CSV and then the energy CSV, merging archives by time,
-        /// and sets completed only when both passes finish without an exception or cancellation.
+        /// Runs on the worker thread: it reads the settings copied when Convert was pressed, and
+        /// shows messages and status through uiContext. It writes the measures CSV and then the
+        /// energy CSV, merging archives by time, and sets completed only when both passes finish
+        /// without an exception or cancellation.
         /// </summary>
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -2103,28 +2109,28 @@ namespace Rpy2Csv
                 // comparing against it ends the loops.
                 DateTime startPeriodDate = new DateTime(0); // Inizializzato per skip
                 //Seleziono data inizio e fine
-                startDate = dateTimePickerStart.Value;
+                startDate = selectedStart;
                 // An early return leaves completed false, so no output file is made and no success
                 // message is shown.
-                if (dateTimePickerStart.Value < minDate)
+                if (selectedStart < minDate)
                 {
                     startDate = minDate;
-                    MessageBox.Show("La data selezionata è inferiore a quella di inizio registrazioni nel file.", "Attenzione", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    uiContext.Send(delegate { MessageBox.Show("La data selezionata è inferiore a quella di inizio registrazioni nel file.", "Attenzione", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning); }, null);
                     return;
                 }
-                if (dateTimePickerStop.Value > maxDate)
+                if (selectedStop > maxDate)
                 {
-                    maxDate = dateTimePickerStop.Value;
-                    MessageBox.Show("La data selezionata è superiore a quella di fine registrazioni nel file.", "Attenzione", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    maxDate = selectedStop;
+                    uiContext.Send(delegate { MessageBox.Show("La data selezionata è superiore a quella di fine registrazioni nel file.", "Attenzione", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning); }, null);
                     return;
                 }
-                if (dateTimePickerStop.Value < maxDate) maxDate = dateTimePickerStop.Value;
+                if (selectedStop < maxDate) maxDate = selectedStop;
 
                 // Positions every archive at the chosen start. Archives 8 to 13 never get an
                 // offset, so they stay absent.
                 for (int i = 0; i < numArchives; i++) dir[i].isPresent = seekToDate(i, startDate, binReader);
 
-                toolStripStatusLabelInfo.Text = "Conversione misure...";
+                uiContext.Send(delegate { toolStripStatusLabelInfo.Text = "Conversione misure..."; }, null);
                 // The energy archive is held out of the measures merge so its times do not add
                 // rows to the measures file. Whether it is present is remembered in hasE.
                 bool hasE = dir[7].isPresent;
@@ -2138,7 +2144,7 @@ namespace Rpy2Csv
                 {
                     TimeSpan totalTime = maxDate - minDate;
                     lowestCdt = getLowestDate();
-                    string filename = textBoxPath.Text + "\\" + Path.GetFileNameWithoutExtension(openFileDialogRpy.FileName) + "_misure.csv";
+                    string filename = selectedPath + "\\" + Path.GetFileNameWithoutExtension(openFileDialogRpy.FileName) + "_misure.csv";
                     writer = File.CreateText(filename);
                     writeHeaderMeasures(writer);
                     // Each loop step writes one row for the lowest current time, then advances
@@ -2175,20 +2181,20 @@ namespace Rpy2Csv
 
                 if (hasE && doEnergy)
                 {
-                    toolStripStatusLabelInfo.Text = "Conversione energie...";
+                    uiContext.Send(delegate { toolStripStatusLabelInfo.Text = "Conversione energie..."; }, null);
                     //Reset all archive
                     for (int i = 0; i < numArchives; i++) dir[i].isPresent = false;
                     dir[7].isPresent = true;
                     minDate = getMinDate();
                     maxDate = getMaxDate();
-                    startDate = dateTimePickerStart.Value;
-                    if (dateTimePickerStart.Value < minDate) startDate = minDate;
-                    if (dateTimePickerStop.Value < maxDate) maxDate = dateTimePickerStop.Value;
+                    startDate = selectedStart;
+                    if (selectedStart < minDate) startDate = minDate;
+                    if (selectedStop < maxDate) maxDate = selectedStop;
 
                     dir[7].isPresent = seekToDate(7, startDate, binReader);
                     TimeSpan totalTime = maxDate - minDate;
                     lowestCdt = getLowestDate();
-                    string filename = textBoxPath.Text + "\\" + Path.GetFileNameWithoutExtension(openFileDialogRpy.FileName) + "_energie.csv";
+                    string filename = selectedPath + "\\" + Path.GetFileNameWithoutExtension(openFileDialogRpy.FileName) + "_energie.csv";
                     writer = File.CreateText(filename);
                     writeHeaderEnergy(writer);
                     while (lowestCdt <= maxDate && lowestCdt != startPeriodDate)
@@ -2226,8 +2232,7 @@ namespace Rpy2Csv
             }
             catch (Exception exp)
             {
-                MessageBox.Show(exp.Message, "Errore", System.Windows.Forms.MessageBoxButtons.OK);
-                toolStripStatusLabelInfo.Text = "Errore.";
+                showError(exp.Message);
             }
 
         }

@@ -21,7 +21,11 @@ namespace Rpy2Csv.Tests
             {
                 f.Open(rpy);
                 f.Get<ComboBox>("comboBoxProfile").SelectedIndex = 1;
-                await f.Convert();
+                // The worker leaves the window's controls to the UI thread, as Windows demands under a
+                // debugger, and a separator typed meanwhile waits for the next conversion.
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try { await f.Convert(() => f.Get<TextBox>("textBoxSeparator").Text = ","); }
+                finally { Control.CheckForIllegalCrossThreadCalls = false; }
             });
             Assert.Equal(new[] { "Informazione" }, Ui.Boxes);
             Csv.Check(Csv.Measures(rpy), Esteso, false, Every(T0.AddMinutes(10), 3));

@@ -240,11 +240,15 @@ namespace Rpy2Csv.Tests
             timer.Start();
         }
 
-        /// <summary>Presses Converti once the window enables it, and waits for the conversion to end.</summary>
-        public static async Task Convert(this Form1 f)
+        /// <summary>
+        /// Presses Converti once the window enables it, does whileRunning right after, and waits for the
+        /// conversion to end.
+        /// </summary>
+        public static async Task Convert(this Form1 f, Action whileRunning = null)
         {
             await Until(() => f.Get<Button>("buttonConvert").Enabled);
             f.Get<Button>("buttonConvert").PerformClick();
+            whileRunning?.Invoke();
             await Until(() => !f.Get<BackgroundWorker>("backgroundWorker1").IsBusy && !f.Get<bool>("running"));
             await Idle();
         }
