@@ -122,7 +122,7 @@ namespace Rpy2Csv
         {
             // Conversion is disabled after a success until something changes, so the same run is
             // not repeated by accident.
-            buttonConvert.Enabled = textBoxRpy.Text != "" && !running && !isEmpty && !completed;
+            buttonConvert.Enabled = textBoxRpy.Text != "" && !running && !backgroundWorker1.IsBusy && !isEmpty && !completed;
             if(running) buttonClose.Text = "Interrompi";
             else
             {
@@ -2207,6 +2207,7 @@ namespace Rpy2Csv
                             val = (int)c;
                             if (val < 0 || val > 100)
                             {
+                                writer.Close();
                                 throw new Exception("Percentage error.");
                             }
                             else (sender as BackgroundWorker).ReportProgress(val);
@@ -2227,12 +2228,15 @@ namespace Rpy2Csv
                     }
                     writer.Close();
                 }
-                binReader.Close();
                 completed = true;
             }
             catch (Exception exp)
             {
                 showError(exp.Message);
+            }
+            finally
+            {
+                if (binReader != null) binReader.Close();
             }
 
         }
