@@ -312,8 +312,8 @@ namespace Rpy2Csv
             running = true;
             completed = false;
             toolStripProgressBar1.Value = 0;
-            doMeasures = measuresToCovert();
-            doEnergy = energyToCovert();
+            doMeasures = measuresToConvert();
+            doEnergy = energyToConvert();
             selectedProfile = comboBoxProfile.SelectedIndex;
             markingType = comboBoxMarking.SelectedIndex;
             separator = textBoxSeparator.Text;
@@ -1282,7 +1282,7 @@ namespace Rpy2Csv
         /// <summary>
         /// True when the active profile names any measure that goes into the measures file.
         /// </summary>
-        private bool measuresToCovert()
+        private bool measuresToConvert()
         {
             string s = profile[comboBoxProfile.SelectedIndex];
             string[] p = s.Split(';');
@@ -1297,7 +1297,7 @@ namespace Rpy2Csv
         /// <summary>
         /// True when the active profile names any energy quantity.
         /// </summary>
-        private bool energyToCovert()
+        private bool energyToConvert()
         {
             string s = profile[comboBoxProfile.SelectedIndex];
             string[] p = s.Split(';');
