@@ -128,7 +128,7 @@ namespace Rpy2Csv
 			this.linkLabelHelp.TabIndex = 6;
 			this.linkLabelHelp.TabStop = true;
 			this.linkLabelHelp.Text = "?...";
-			this.linkLabelHelp.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel2_LinkClicked);
+			this.linkLabelHelp.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelHelp_LinkClicked);
 			// 
 			// label3
 			// 

@@ -273,7 +273,7 @@ namespace Rpy2Csv
             toolStripProgressBar1.Visible = false;
         }
 
-        private void linkLabel2_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkLabelHelp_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             HintForm hw = new HintForm();
             hw.ShowDialog();

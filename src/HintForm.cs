@@ -27,7 +27,7 @@ namespace Rpy2Csv
         catch (Exception ) { }
         }
 
-        private void richTextBox1_TextChanged(object sender, EventArgs e)
+        private void richTextBoxHelp_TextChanged(object sender, EventArgs e)
             {
 
             }
@@ -61,7 +61,7 @@ namespace Rpy2Csv
             this.richTextBoxHelp.Size = new Size(611, 372);
             this.richTextBoxHelp.TabIndex = 1;
             this.richTextBoxHelp.Text = "";
-            this.richTextBoxHelp.TextChanged += new EventHandler(this.richTextBox1_TextChanged);
+            this.richTextBoxHelp.TextChanged += new EventHandler(this.richTextBoxHelp_TextChanged);
             this.richTextBoxHelp.Enter += new EventHandler(this.richTextBoxHelp_Enter);
             // 
             // button1
